@@ -1,0 +1,12 @@
+using System;
+
+namespace Api.Models.Log
+{
+    public class Log
+    {
+        public void RegistraLog(string mensaje, int tipo)
+        {
+            Console.WriteLine(mensaje);
+        }
+    }
+}
