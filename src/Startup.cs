@@ -36,7 +36,7 @@ namespace Api
             services.Add(new ServiceDescriptor(typeof(PuestosContext), new PuestosContext(Configuration.GetConnectionString("ProductionConnection"))));
             services.Add(new ServiceDescriptor(typeof(ReferidosContext), new ReferidosContext(Configuration.GetConnectionString("ProductionConnection"))));
             services.Add(new ServiceDescriptor(typeof(PreguntasContext), new PreguntasContext(Configuration.GetConnectionString("ProductionConnection"))));
-            services.Add(new ServiceDescriptor(typeof(MensajesContext), new MensajesContext(Configuration.GetConnectionString("ProductionConnection"))));
+            services.Add(new ServiceDescriptor(typeof(MensajesContext), new MensajesContext(Configuration.GetConnectionString("ProductionConnection"), Configuration["SmsGateway:Url"])));
 
             services.AddCors(options =>
             {

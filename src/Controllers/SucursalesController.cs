@@ -5,7 +5,6 @@ using Api.Models.Log;
 using Api.Context;
 using System;
 using System.Collections.Generic;
-using Api.Models.ClaseGenerica;
 using Microsoft.AspNetCore.Cors;
 using Api.Models.Sucursales;
 

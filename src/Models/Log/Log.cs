@@ -9,4 +9,9 @@ namespace Api.Models.Log
             Console.WriteLine(mensaje);
         }
     }
+
+    public enum enumLog
+    {
+        Error = 3
+    }
 }
