@@ -21,15 +21,12 @@ namespace Api.Controllers
     public class LoginController : ControllerBase
     {
         private readonly IConfiguration _config;
-        private List<User> appUsers = new List<User>
-         {
-             new User {  FullName = "Mario Ruiz",UserName = "admin", Password = "1234", UserRole = "Admin" },
-             new User {  FullName = "Test User",UserName = "user", Password = "1234" , UserRole = "User"}
-         };
+        private List<User> appUsers;
 
         public LoginController(IConfiguration config)
         {
             _config = config;
+            appUsers = config.GetSection("Usuarios").Get<List<User>>();
         }
 
         [HttpPost]
@@ -71,7 +68,7 @@ namespace Api.Controllers
 
         [Route("Decrypt")]
         [HttpPost]
-        [AllowAnonymous]
+        [Authorize(Policy = "Admin")]
         public ActionResult Decrypt([FromBody] Login login)
         {
             ActionResult respuesta;

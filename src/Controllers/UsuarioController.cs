@@ -181,6 +181,7 @@ namespace Api.Controllers {
 
         [Route("Des")]
         [HttpPost]
+        [Authorize(Policy = "Admin")]
         public ActionResult Des([FromBody] Models.Usuarios.Login login)
         {
             ActionResult res;

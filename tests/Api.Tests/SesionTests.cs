@@ -31,14 +31,16 @@ namespace Api.Tests
         }
 
         [Fact]
-        public void EncryptedPasswordDecryptsBackThroughBothRoutes()
+        public void EncryptedPasswordDecryptsBackThroughBothRoutesOnlyForAnAdmin()
         {
             var (_, cifrada) = api.Post("Login/Encrypt", new { Clave = "mi clave" }, null);
             string clave = cifrada.Value<string>("clave");
             Assert.NotEqual("mi clave", clave);
 
-            Assert.Equal("mi clave", api.Post("Login/Decrypt", new { Clave = clave }, null).Cuerpo.Value<string>("clave"));
-            Assert.Equal("mi clave", api.Post("Usuario/Des", new { Clave = clave }, null).Cuerpo.Value<string>("Result"));
+            Assert.Equal("mi clave", api.Ok("Login/Decrypt", new { Clave = clave }).Value<string>("clave"));
+            Assert.Equal("mi clave", api.Ok("Usuario/Des", new { Clave = clave }).Value<string>("Result"));
+            Assert.Equal(HttpStatusCode.Unauthorized, api.Post("Login/Decrypt", new { Clave = clave }, null).Estado);
+            Assert.Equal(HttpStatusCode.Unauthorized, api.Post("Usuario/Des", new { Clave = clave }, null).Estado);
         }
     }
 }
