@@ -88,6 +88,7 @@ namespace Api.Context
                 catch (Exception ex)
                 {
                     log.RegistraLog("CapturaContext-InsertaCapturas, Error: " + ex.Message, 3);
+                    throw;
                 }
             }
         }
@@ -122,6 +123,7 @@ namespace Api.Context
                 catch (Exception ex)
                 {
                     log.RegistraLog("CapturaContext-ActualizaRolCaptura, Error: " + ex.Message, 3);
+                    throw;
                 }
             }
         }
@@ -157,6 +159,7 @@ namespace Api.Context
                 catch (Exception ex)
                 {
                     log.RegistraLog("CapturaContext-ActualizaCaptura, Error: " + ex.Message, 3);
+                    throw;
                 }
             }
         }
@@ -222,6 +225,7 @@ namespace Api.Context
                 catch (Exception ex)
                 {
                     log.RegistraLog("CapturaContext-" + procedimiento + ", Error: " + ex.Message, 3);
+                    throw;
                 }
                 return capturas;
             }

@@ -49,6 +49,7 @@ namespace Api.Context
                 catch (Exception e)
                 {
                     log.RegistraLog("EstatusContext-ObtieneEstatus, Error: " + e.Message, 3);
+                    throw;
                 }
                 return estatus;
             }

@@ -62,6 +62,7 @@ namespace Api.Context
                 catch (Exception e)
                 {
                     log.RegistraLog("MensajesContext-GeneraToken, Error: " + e.Message, 3);
+                    throw;
                 }
                 return token;
             }
@@ -94,6 +95,7 @@ namespace Api.Context
                 catch (Exception e)
                 {
                     log.RegistraLog("MensajesContext-ValidaToken, Error: " + e.Message, 3);
+                    throw;
                 }
                 return valido;
             }

@@ -27,8 +27,8 @@ namespace Api.Context
         }
 
         /// <summary>
-        /// Returns every row read before any failure; on a database or parse error the error is
-        /// logged and a partial or empty list comes back, never an exception.
+        /// Returns every row; on a database or parse error the error is logged and thrown on to the
+        /// caller.
         /// </summary>
         public List<Preguntas> ObtienePreguntas()
         {
@@ -46,8 +46,8 @@ namespace Api.Context
                     {
                         while (dr.Read())
                         {
-                            // int.Parse throws on a null or non-numeric column, which ends the
-                            // loop and keeps only the rows already added.
+                            // int.Parse throws on a null or non-numeric column, which fails the
+                            // whole call.
                             preguntas.Add(new Preguntas
                             {
                                 IdPreguntas = int.Parse(dr["id_preguntas"].ToString()),
@@ -60,6 +60,7 @@ namespace Api.Context
                 catch (Exception e)
                 {
                     log.RegistraLog("PreguntasContext-ObtienePreguntas, Error: " + e.Message, 3);
+                    throw;
                 }
                 return preguntas;
             }

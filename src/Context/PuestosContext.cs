@@ -28,7 +28,7 @@ namespace Api.Context
 
         /// <summary>
         /// Only IdPuesto and IdAplicacion of the argument are sent; how they filter is decided by
-        /// the stored procedure. Failures are logged and yield a partial or empty list.
+        /// the stored procedure. Failures are logged and thrown on to the caller.
         /// </summary>
         public List<Puestos> ObtienePuestos(Puestos puesto)
         {
@@ -66,13 +66,14 @@ namespace Api.Context
                 catch (Exception e)
                 {
                     log.RegistraLog("PuestosContext-ObtienePuestos, Error: " + e.Message, 3);
+                    throw;
                 }
                 return puestos;
             }
         }
 
         /// <summary>
-        /// Errors are logged and swallowed, so the caller gets no sign that the insert failed.
+        /// Errors are logged and thrown on, so the caller learns that the insert failed.
         /// </summary>
         public void InsertaPuesto(Puestos puesto)
         {
@@ -96,13 +97,13 @@ namespace Api.Context
                 catch (Exception e)
                 {
                     log.RegistraLog("PuestosContext-InsertaPuesto, Error: " + e.Message, 3);
+                    throw;
                 }
             }
         }
 
         /// <summary>
-        /// Errors are logged and swallowed; a failed update looks the same to the caller as a
-        /// successful one.
+        /// Errors are logged and thrown on, so a failed update is reported to the caller.
         /// </summary>
         public void ActualizaPuesto(Puestos puesto)
         {
@@ -128,6 +129,7 @@ namespace Api.Context
                 catch (Exception e)
                 {
                     log.RegistraLog("PuestosContext-ActualizaPuesto, Error: " + e.Message, 3);
+                    throw;
                 }
             }
         }

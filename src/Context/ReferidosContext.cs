@@ -28,8 +28,7 @@ namespace Api.Context
 
         /// <summary>
         /// Date range and branch list are passed through unchanged; the procedure decides
-        /// inclusivity and filtering. On failure the error is logged and a partial or empty list is
-        /// returned.
+        /// inclusivity and filtering. On failure the error is logged and thrown on to the caller.
         /// </summary>
         public List<Referidos> ObtieneReferidos(ReporteReferidos reporteReferidos)
         {
@@ -69,13 +68,14 @@ namespace Api.Context
                 catch (Exception e)
                 {
                     log.RegistraLog("ReferidosContext-ObtieneReferidos, Error: " + e.Message, 3);
+                    throw;
                 }
                 return referidos;
             }
         }
 
         /// <summary>
-        /// Errors are logged and swallowed, so a failed insert is not reported to the caller.
+        /// Errors are logged and thrown on, so a failed insert is reported to the caller.
         /// </summary>
         public void InsertaReferidos(Referidos referidos)
         {
@@ -103,6 +103,7 @@ namespace Api.Context
                 catch (Exception e)
                 {
                     log.RegistraLog("ReferidosContext-InsertaReferidos, Error: " + e.Message, 3);
+                    throw;
                 }
             }
         }

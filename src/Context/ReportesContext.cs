@@ -33,13 +33,13 @@ namespace Api.Context
 
         /// <summary>
         /// Runs sp_reporte_captura_general for a date range and a branch filter. It returns one
-        /// EstructuraReportes per row, and an empty or partial list if an error is caught.
+        /// EstructuraReportes per row; an error is logged and thrown on to the caller.
         /// </summary>
         public List<EstructuraReportes> ReporteCapturaDratarel(ParametrosReportes ParametrosReportes)
         {
             List<EstructuraReportes> Listado = new List<EstructuraReportes>();
             // The using block disposes the connection on every path, including after a caught
-            // exception, because the return sits inside it.
+            // exception.
             using (MySqlConnection connection = GetConnection())
             {
                 MySqlCommand MySqlCommand = new MySqlCommand();
@@ -67,11 +67,11 @@ namespace Api.Context
                         {
                             // Column names here must match the result set of
                             // sp_reporte_captura_general exactly, or the indexer throws and the
-                            // read stops at that row. A DBNull column turns into an empty string
+                            // report fails. A DBNull column turns into an empty string
                             // through ToString(), so each guarded numeric field (Cuenta, Saldo,
                             // Antiguedad, LimiteCredito, Incremento) becomes 0 when it is null or
-                            // empty. Costo has no such guard, so a null or empty costo throws and
-                            // ends the read. int.Parse also throws for decimals such as "12.5" and
+                            // empty. Costo has no such guard, so a null or empty costo throws.
+                            // int.Parse also throws for decimals such as "12.5" and
                             // for values outside the Int32 range. Adicional and Agendado are true
                             // only for the exact text "1"; "true", "01" or null all give false.
                             Listado.Add(new EstructuraReportes()
@@ -113,13 +113,12 @@ namespace Api.Context
                 catch (Exception ex)
                 {
                     // Any failure (connection, procedure call, or a row that fails to parse) ends
-                    // up here. It is logged at level 3 and the caller still gets whatever rows
-                    // were already added, so a bad row cuts the list short without signalling an
-                    // error.
+                    // up here. It is logged at level 3 and thrown on, so the caller reports an
+                    // error rather than a short list.
                     log.RegistraLog("ReportesContext-ReporteCapturaDratarel, Error: " + ex.Message, 3);
+                    throw;
                 }
-                // If nothing was read or an exception happened before the first row, this is an
-                // empty list and never null.
+                // If nothing was read, this is an empty list and never null.
                 return Listado;
             }
         }
@@ -127,7 +126,7 @@ namespace Api.Context
         /// <summary>
         /// Same inputs and row mapping as ReporteCapturaDratarel, but it calls sp_reporte_diario.
         /// The same parsing rules apply: costo must be a non-empty integer, and a parse failure
-        /// truncates the list.
+        /// is thrown on.
         /// </summary>
         public List<EstructuraReportes> ReporteDiario(ParametrosReportes ParametrosReportes)
         {
@@ -192,9 +191,9 @@ namespace Api.Context
                 }
                 catch (Exception ex)
                 {
-                    // Like the other methods, this logs the message only and returns the rows
-                    // gathered so far.
+                    // Like the other methods, this logs the message and throws it on.
                     log.RegistraLog("ReportesContext-ReporteDiario, Error: " + ex.Message, 3);
+                    throw;
                 }
                 return Listado;
             }
@@ -264,6 +263,7 @@ namespace Api.Context
                 catch (Exception ex)
                 {
                     log.RegistraLog("ReportesContext-ReporteCaptura, Error: " + ex.Message, 3);
+                    throw;
                 }
                 return Listado;
             }
@@ -309,6 +309,7 @@ namespace Api.Context
                 catch (Exception ex)
                 {
                     log.RegistraLog("ReportesContext-ReporteVentas, Error: " + ex.Message, 3);
+                    throw;
                 }
                 return Listado;
             }
@@ -354,6 +355,7 @@ namespace Api.Context
                 catch (Exception ex)
                 {
                     log.RegistraLog("ReportesContext-ObtieneVentas, Error: " + ex.Message, 3);
+                    throw;
                 }
                 return Datos;
             }
@@ -393,6 +395,7 @@ namespace Api.Context
                 catch (Exception ex)
                 {
                     log.RegistraLog("ReportesContext-ObtieneIngreso, Error: " + ex.Message, 3);
+                    throw;
                 }
                 return Datos;
             }

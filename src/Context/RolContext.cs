@@ -59,6 +59,7 @@ namespace Api.Context
                 catch (Exception ex)
                 {
                     log.RegistraLog("RolContext-ObtieneVistasPorRol, Error: " + ex.Message, 3);
+                    throw;
                 }
 
                 return rolVistas;
@@ -104,6 +105,7 @@ namespace Api.Context
                 catch (Exception ex)
                 {
                     log.RegistraLog("RolContext-ObtieneRoles, Error: " + ex.Message, 3);
+                    throw;
                 }
 
                 return roles;
@@ -137,6 +139,7 @@ namespace Api.Context
                 catch (Exception ex)
                 {
                     log.RegistraLog("RolContext-InsertaRol, Error: " + ex.Message, 3);
+                    throw;
 
                 }
                 return resultado;
@@ -164,6 +167,7 @@ namespace Api.Context
                 catch (Exception ex)
                 {
                     log.RegistraLog("RolContext-InsertaRolVista, Error: " + ex.Message, 3);
+                    throw;
 
                 }
             }
@@ -190,6 +194,7 @@ namespace Api.Context
                 catch (Exception ex)
                 {
                     log.RegistraLog("RolContext-EliminaRolVista, Error: " + ex.Message, 3);
+                    throw;
 
                 }
             }
@@ -218,6 +223,7 @@ namespace Api.Context
                 catch (Exception ex)
                 {
                     log.RegistraLog("RolContext-ActualizaRol, Error: " + ex.Message, 3);
+                    throw;
 
                 }
             }

@@ -54,6 +54,7 @@ namespace Api.Context
                 catch (Exception ex)
                 {
                     log.RegistraLog("SucursalesContext-ObtieneSucursales, Error: " + ex.Message, 3);
+                    throw;
                 }
 
                 return sucursales;
@@ -83,6 +84,7 @@ namespace Api.Context
                 catch (Exception ex)
                 {
                     log.RegistraLog("SucursalesContext-InsertaSucursal, Error: " + ex.Message, 3);
+                    throw;
 
                 }
             }
@@ -109,6 +111,7 @@ namespace Api.Context
                 catch (Exception ex)
                 {
                     log.RegistraLog("SucursalesContext-ActualizaSucursal, Error: " + ex.Message, 3);
+                    throw;
 
                 }
             }

@@ -64,8 +64,7 @@ namespace Api.Context
             catch (Exception ex)
             {
                 log.RegistraLog("UsuarioContext-Login, Error: " + ex.Message, 3);
-                // Devolvemos el recurso 
-                return resultado;
+                throw;
             }
         }
 
@@ -110,6 +109,7 @@ namespace Api.Context
                 catch (Exception ex)
                 {
                     log.RegistraLog("UsuarioContext-ObtieneUsuarios, Error: " + ex.Message, 3);
+                    throw;
 
                 }
                 return usuarios;
@@ -155,6 +155,7 @@ namespace Api.Context
                 catch (Exception ex)
                 {
                     log.RegistraLog("UsuarioContext-InsertaUsuario, Error: " + ex.Message, 3);
+                    throw;
 
                 }
             }
@@ -203,6 +204,7 @@ namespace Api.Context
                 catch (Exception ex)
                 {
                     log.RegistraLog("UsuarioContext-ActualizaUsuario, Error: " + ex.Message, 3);
+                    throw;
 
                 }
             }
@@ -230,6 +232,7 @@ namespace Api.Context
             catch (Exception ex)
             {
                 log.RegistraLog("UsuarioContext-Desbloquea, Error: " + ex.Message, 3);
+                throw;
             }
         }
 
@@ -258,6 +261,7 @@ namespace Api.Context
                 catch (Exception ex)
                 {
                     log.RegistraLog("UsuarioContext-UsuarioActivo, Error: " + ex.Message, 3);
+                    throw;
 
                 }
                 return activo;

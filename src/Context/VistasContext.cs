@@ -56,6 +56,7 @@ namespace Api.Context
                 catch (Exception ex)
                 {
                     log.RegistraLog("VistasContext-ObtieneVistas, Error: " + ex.Message, 3);
+                    throw;
 
                 }
 

@@ -1,4 +1,5 @@
 using System.Linq;
+using System.Net;
 using Xunit;
 
 namespace Api.Tests
@@ -26,6 +27,8 @@ namespace Api.Tests
             rol = api.Ok("Roles/ObtieneRoles", new { IdRol = 0, IdAplicacion = 1 })["Roles"].Single(r => r.Value<int>("IdRol") == id);
             Assert.Equal(nombre + " b", rol.Value<string>("Rol"));
             Assert.False(rol.Value<bool>("Activo"));
+
+            Assert.Equal(HttpStatusCode.InternalServerError, api.Post("Roles/ActualizaRol", new { IdRol = id, Activo = true }).Estado);
         }
 
         [Fact]
@@ -62,6 +65,8 @@ namespace Api.Tests
 
             var sucursales = api.Ok("Sucursales/ObtieneSucursales", new { IdAplicacion = 1 })["Sucursales"];
             Assert.Equal(nombre + " b", sucursales.Single(s => s.Value<int>("IdSucursales") == id).Value<string>("NombreSucursal"));
+
+            Assert.Equal(HttpStatusCode.InternalServerError, api.Post("Sucursales/InsertaSucursal", new { IdAplicacion = 1 }).Estado);
         }
 
         [Fact]

@@ -1,4 +1,5 @@
 using System.Linq;
+using System.Net;
 using Xunit;
 
 namespace Api.Tests
@@ -73,6 +74,30 @@ namespace Api.Tests
             Assert.False(usuarioActualizado.Value<bool>("Activo"));
             Assert.False(api.Ok("Usuario/UsuarioActivo", new { IdUsuario = id }).Value<bool>("Result"));
             Assert.Equal(2, LogIn(usuario, "nueva"));
+        }
+
+        [Fact]
+        public void InsertOrUpdateThatTheDatabaseRefusesAnswersAnError()
+        {
+            string usuario = Cliente.Unico("u"), otro = Cliente.Unico("u");
+            api.CreaUsuario(usuario, sucursal);
+            int id = api.CreaUsuario(otro, sucursal);
+            var duplicado = new
+            {
+                Usuario = usuario, Clave = "clave1", Nombre = "Nombre", ApellidoPaterno = "P", ApellidoMaterno = "M",
+                CorreoElectronico = "d@correo.mx", IdPuesto = 1, IdRol = 1, IdSucursales = sucursal, IdAplicacion = 1
+            };
+            var (estado, json) = api.Post("Usuario/InsertaUsuario", duplicado);
+            Assert.Equal(HttpStatusCode.InternalServerError, estado);
+            Assert.True(json.Value<bool>("Error"));
+
+            Assert.Equal(HttpStatusCode.InternalServerError, api.Post("Usuario/ActualizaUsuario", new
+            {
+                IdUsuario = id, Usuario = usuario, Clave = "nueva", Nombre = "Otro", ApellidoPaterno = "P",
+                ApellidoMaterno = "M", CorreoElectronico = "o@correo.mx", IdPuesto = 1, IdRol = 1, Activo = true,
+                IdSucursales = sucursal, IdAplicacion = 1
+            }).Estado);
+            Assert.Equal(otro, api.Ok("Usuario/ObtieneUsuarios", new { IdUsuario = id, IdAplicacion = 1 })["Result"].Single().Value<string>("Usuario"));
         }
     }
 }
