@@ -97,7 +97,7 @@ namespace Api.Controllers
 
             var claims = new[]{
                  new Claim("sub", userInfo.UserName),
-                 new Claim("fullName", userInfo.FullName.ToString()),
+                 new Claim("fullName", userInfo.FullName),
                  new Claim("role",userInfo.UserRole),
                  new Claim("jti", Guid.NewGuid().ToString())
            };

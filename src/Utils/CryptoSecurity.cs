@@ -28,9 +28,9 @@ namespace Api.Utils
 
                 using (MemoryStream ms = new MemoryStream())
                 {
-                    using (CryptoStream cs = new CryptoStream((Stream)ms, encryptor, CryptoStreamMode.Write))
+                    using (CryptoStream cs = new CryptoStream(ms, encryptor, CryptoStreamMode.Write))
                     {
-                        using (StreamWriter sw = new StreamWriter((Stream)cs))
+                        using (StreamWriter sw = new StreamWriter(cs))
                             sw.Write(plainInput);
 
                         array = ms.ToArray();
@@ -55,10 +55,10 @@ namespace Api.Utils
 
                 using (MemoryStream ms = new MemoryStream(buffer))
                 {
-                    using (CryptoStream cs = new CryptoStream((Stream)ms, decryptor, CryptoStreamMode.Read))
+                    using (CryptoStream cs = new CryptoStream(ms, decryptor, CryptoStreamMode.Read))
                     {
-                        using (StreamReader sw = new StreamReader((Stream)cs))
-                            return sw.ReadToEnd();
+                        using (StreamReader sr = new StreamReader(cs))
+                            return sr.ReadToEnd();
                     }
                 }
             }
