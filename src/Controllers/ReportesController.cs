@@ -33,7 +33,7 @@ namespace Api.Controllers
             // null if ReportesContext is not registered, and the call inside the try then throws.
             // That exception is caught and returned as a 500, so it never surfaces as an unhandled
             // error.
-            ReportesContext Lectura = HttpContext.RequestServices.GetService(typeof(ReportesContext)) as ReportesContext; ;
+            ReportesContext Lectura = HttpContext.RequestServices.GetService(typeof(ReportesContext)) as ReportesContext;
             try
             {
                 var data = Lectura.ReporteCapturaDratarel(ParametrosReportes);
@@ -80,7 +80,7 @@ namespace Api.Controllers
         {
             ActionResult resultado;
             var log = new Api.Models.Log.Log();
-            ReportesContext Lectura = HttpContext.RequestServices.GetService(typeof(ReportesContext)) as ReportesContext; ;
+            ReportesContext Lectura = HttpContext.RequestServices.GetService(typeof(ReportesContext)) as ReportesContext;
             try
             {
                 var data = Lectura.ReporteDiario(ParametrosReportes);
@@ -123,7 +123,7 @@ namespace Api.Controllers
         {
             ActionResult resultado;
             var log = new Api.Models.Log.Log();
-            ReportesContext Lectura = HttpContext.RequestServices.GetService(typeof(ReportesContext)) as ReportesContext; ;
+            ReportesContext Lectura = HttpContext.RequestServices.GetService(typeof(ReportesContext)) as ReportesContext;
             try
             {
                 var data = Lectura.ReporteVentas(ParametrosReportes);
@@ -165,7 +165,7 @@ namespace Api.Controllers
         {
             ActionResult resultado;
             var log = new Api.Models.Log.Log();
-            ReportesContext Lectura = HttpContext.RequestServices.GetService(typeof(ReportesContext)) as ReportesContext; ;
+            ReportesContext Lectura = HttpContext.RequestServices.GetService(typeof(ReportesContext)) as ReportesContext;
             try
             {
                 var data = Lectura.ReporteCaptura(ParametrosReportes);
@@ -207,7 +207,7 @@ namespace Api.Controllers
         {
             ActionResult resultado;
             var log = new Api.Models.Log.Log();
-            ReportesContext Lectura = HttpContext.RequestServices.GetService(typeof(ReportesContext)) as ReportesContext; ;
+            ReportesContext Lectura = HttpContext.RequestServices.GetService(typeof(ReportesContext)) as ReportesContext;
             try
             {
                 var data = Lectura.ObtieneVentas(ParametrosReportes);
@@ -249,7 +249,7 @@ namespace Api.Controllers
         {
             ActionResult resultado;
             var log = new Api.Models.Log.Log();
-            ReportesContext Lectura = HttpContext.RequestServices.GetService(typeof(ReportesContext)) as ReportesContext; ;
+            ReportesContext Lectura = HttpContext.RequestServices.GetService(typeof(ReportesContext)) as ReportesContext;
             try
             {
                 var data = Lectura.ObtieneIngreso(ParametrosReportes);

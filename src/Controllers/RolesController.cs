@@ -33,7 +33,7 @@ namespace Api.Controllers
             var log = new Api.Models.Log.Log();
             // A null result from resolving RolContext makes the call inside the try throw. That
             // exception is turned into the 500 error response.
-            RolContext Lectura = HttpContext.RequestServices.GetService(typeof(RolContext)) as RolContext; ;
+            RolContext Lectura = HttpContext.RequestServices.GetService(typeof(RolContext)) as RolContext;
             try
             {
                 var roles = Lectura.ObtieneRoles(rol);
@@ -76,7 +76,7 @@ namespace Api.Controllers
         {
             ActionResult resultado;
             var log = new Api.Models.Log.Log();
-            RolContext Lectura = HttpContext.RequestServices.GetService(typeof(RolContext)) as RolContext; ;
+            RolContext Lectura = HttpContext.RequestServices.GetService(typeof(RolContext)) as RolContext;
             try
             {
                 int rol = Lectura.InsertaRol(roles);
@@ -121,7 +121,7 @@ namespace Api.Controllers
         {
             ActionResult resultado;
             var log = new Api.Models.Log.Log();
-            RolContext Lectura = HttpContext.RequestServices.GetService(typeof(RolContext)) as RolContext; ;
+            RolContext Lectura = HttpContext.RequestServices.GetService(typeof(RolContext)) as RolContext;
             try
             {
                 Lectura.InsertaRolVista(rolVistas);
@@ -164,7 +164,7 @@ namespace Api.Controllers
         {
             ActionResult resultado;
             var log = new Api.Models.Log.Log();
-            RolContext Lectura = HttpContext.RequestServices.GetService(typeof(RolContext)) as RolContext; ;
+            RolContext Lectura = HttpContext.RequestServices.GetService(typeof(RolContext)) as RolContext;
             try
             {
                 Lectura.EliminaRolVista(rolVistas);
@@ -207,7 +207,7 @@ namespace Api.Controllers
         {
             ActionResult resultado;
             var log = new Api.Models.Log.Log();
-            RolContext Lectura = HttpContext.RequestServices.GetService(typeof(RolContext)) as RolContext; ;
+            RolContext Lectura = HttpContext.RequestServices.GetService(typeof(RolContext)) as RolContext;
             try
             {
                 Lectura.ActualizaRol(roles);

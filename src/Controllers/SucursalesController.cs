@@ -33,7 +33,7 @@ namespace Api.Controllers
             var log = new Api.Models.Log.Log();
             // Resolving the context can yield null. The call that follows then throws inside the
             // try and is returned as a 500 error.
-            SucursalesContext Lectura = HttpContext.RequestServices.GetService(typeof(SucursalesContext)) as SucursalesContext; ;
+            SucursalesContext Lectura = HttpContext.RequestServices.GetService(typeof(SucursalesContext)) as SucursalesContext;
             try
             {
                 List<Sucursales> sucursales = Lectura.ObtieneSucursales(sucursal);
@@ -78,7 +78,7 @@ namespace Api.Controllers
         {
             ActionResult resultado;
             var log = new Api.Models.Log.Log();
-            SucursalesContext Lectura = HttpContext.RequestServices.GetService(typeof(SucursalesContext)) as SucursalesContext; ;
+            SucursalesContext Lectura = HttpContext.RequestServices.GetService(typeof(SucursalesContext)) as SucursalesContext;
             try
             {
                 Lectura.InsertaSucursal(sucursal);
@@ -120,7 +120,7 @@ namespace Api.Controllers
         {
             ActionResult resultado;
             var log = new Api.Models.Log.Log();
-            SucursalesContext Lectura = HttpContext.RequestServices.GetService(typeof(SucursalesContext)) as SucursalesContext; ;
+            SucursalesContext Lectura = HttpContext.RequestServices.GetService(typeof(SucursalesContext)) as SucursalesContext;
             try
             {
                 Lectura.ActualizaSucursal(sucursal);
