@@ -58,7 +58,7 @@ namespace Api.Context
                             {
                                 IdPuesto = int.Parse(dr["id_puesto"].ToString()),
                                 Puesto = dr["puesto"].ToString(),
-                                Activo = dr["activo"].ToString().Equals("1") ? true : false
+                                Activo = dr["activo"].ToString().Equals("1")
                             });
                         }
                     }

@@ -45,14 +45,14 @@ namespace Api.Context
                     {
                         while (reader.Read())
                         {
-                            rolVistas.Add((new RolVistas
+                            rolVistas.Add(new RolVistas
                             {
                                 IdRol = int.Parse(reader["id_rol"].ToString()),
                                 IdVista = int.Parse(reader["id_vista"].ToString())
 
 
 
-                            }));
+                            });
                         }
                     }
                 }
@@ -90,7 +90,7 @@ namespace Api.Context
                     {
                         while (reader.Read())
                         {
-                            roles.Add((new Models.Roles.Roles
+                            roles.Add(new Models.Roles.Roles
                             {
                                 IdRol = int.Parse(reader["id_rol"].ToString()),
                                 Rol = reader["rol"].ToString(),
@@ -98,7 +98,7 @@ namespace Api.Context
 
 
 
-                            }));
+                            });
                         }
                     }
                 }

@@ -43,11 +43,11 @@ namespace Api.Context
                     {
                         while (reader.Read())
                         {
-                            sucursales.Add((new Sucursales
+                            sucursales.Add(new Sucursales
                             {
                                 IdSucursales = int.Parse(reader["id_sucursales"].ToString()),
                                 NombreSucursal = reader["nombre_sucursal"].ToString()
-                            }));
+                            });
                         }
                     }
                 }

@@ -44,12 +44,12 @@ namespace Api.Context
                     {
                         while (reader.Read())
                         {
-                            vistas.Add((new Vistas
+                            vistas.Add(new Vistas
                             {
                                 IdVista = int.Parse(reader["id_vista"].ToString()),
                                 NombreVista = reader["nombre_vista"].ToString()
 
-                            }));
+                            });
                         }
                     }
                 }
