@@ -87,7 +87,7 @@ namespace Api.Context
                 }
                 catch (Exception ex)
                 {
-                    log.RegistraLog("CapturaContext-InsertaCapturas, Error: " + ex.Message, 3);
+                    log.RegistraLog("CapturaContext-InsertaCapturas, Error: " + ex.Message, (int)enumLog.Error);
                     throw;
                 }
             }
@@ -122,7 +122,7 @@ namespace Api.Context
                 }
                 catch (Exception ex)
                 {
-                    log.RegistraLog("CapturaContext-ActualizaRolCaptura, Error: " + ex.Message, 3);
+                    log.RegistraLog("CapturaContext-ActualizaRolCaptura, Error: " + ex.Message, (int)enumLog.Error);
                     throw;
                 }
             }
@@ -158,7 +158,7 @@ namespace Api.Context
                 }
                 catch (Exception ex)
                 {
-                    log.RegistraLog("CapturaContext-ActualizaCaptura, Error: " + ex.Message, 3);
+                    log.RegistraLog("CapturaContext-ActualizaCaptura, Error: " + ex.Message, (int)enumLog.Error);
                     throw;
                 }
             }
@@ -224,7 +224,7 @@ namespace Api.Context
                 }
                 catch (Exception ex)
                 {
-                    log.RegistraLog("CapturaContext-" + procedimiento + ", Error: " + ex.Message, 3);
+                    log.RegistraLog("CapturaContext-" + procedimiento + ", Error: " + ex.Message, (int)enumLog.Error);
                     throw;
                 }
                 return capturas;

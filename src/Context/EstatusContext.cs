@@ -48,7 +48,7 @@ namespace Api.Context
                 }
                 catch (Exception e)
                 {
-                    log.RegistraLog("EstatusContext-ObtieneEstatus, Error: " + e.Message, 3);
+                    log.RegistraLog("EstatusContext-ObtieneEstatus, Error: " + e.Message, (int)enumLog.Error);
                     throw;
                 }
                 return estatus;

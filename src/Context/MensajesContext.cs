@@ -61,7 +61,7 @@ namespace Api.Context
                 }
                 catch (Exception e)
                 {
-                    log.RegistraLog("MensajesContext-GeneraToken, Error: " + e.Message, 3);
+                    log.RegistraLog("MensajesContext-GeneraToken, Error: " + e.Message, (int)enumLog.Error);
                     throw;
                 }
                 return token;
@@ -94,7 +94,7 @@ namespace Api.Context
                 }
                 catch (Exception e)
                 {
-                    log.RegistraLog("MensajesContext-ValidaToken, Error: " + e.Message, 3);
+                    log.RegistraLog("MensajesContext-ValidaToken, Error: " + e.Message, (int)enumLog.Error);
                     throw;
                 }
                 return valido;
@@ -118,7 +118,7 @@ namespace Api.Context
             }
             catch (Exception e)
             {
-                log.RegistraLog("MensajesContext-EnviaMensaje, Error: " + e.Message, 3);
+                log.RegistraLog("MensajesContext-EnviaMensaje, Error: " + e.Message, (int)enumLog.Error);
             }
             return respuesta;
         }
@@ -156,7 +156,7 @@ namespace Api.Context
                 }
                 catch (Exception e)
                 {
-                    log.RegistraLog("MensajesContext-RespuestaMensaje, Error: " + e.Message, 3);
+                    log.RegistraLog("MensajesContext-RespuestaMensaje, Error: " + e.Message, (int)enumLog.Error);
                 }
                 return respuesta;
             }

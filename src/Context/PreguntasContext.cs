@@ -59,7 +59,7 @@ namespace Api.Context
                 }
                 catch (Exception e)
                 {
-                    log.RegistraLog("PreguntasContext-ObtienePreguntas, Error: " + e.Message, 3);
+                    log.RegistraLog("PreguntasContext-ObtienePreguntas, Error: " + e.Message, (int)enumLog.Error);
                     throw;
                 }
                 return preguntas;

@@ -65,7 +65,7 @@ namespace Api.Context
                 }
                 catch (Exception e)
                 {
-                    log.RegistraLog("PuestosContext-ObtienePuestos, Error: " + e.Message, 3);
+                    log.RegistraLog("PuestosContext-ObtienePuestos, Error: " + e.Message, (int)enumLog.Error);
                     throw;
                 }
                 return puestos;
@@ -96,7 +96,7 @@ namespace Api.Context
                 }
                 catch (Exception e)
                 {
-                    log.RegistraLog("PuestosContext-InsertaPuesto, Error: " + e.Message, 3);
+                    log.RegistraLog("PuestosContext-InsertaPuesto, Error: " + e.Message, (int)enumLog.Error);
                     throw;
                 }
             }
@@ -128,7 +128,7 @@ namespace Api.Context
                 }
                 catch (Exception e)
                 {
-                    log.RegistraLog("PuestosContext-ActualizaPuesto, Error: " + e.Message, 3);
+                    log.RegistraLog("PuestosContext-ActualizaPuesto, Error: " + e.Message, (int)enumLog.Error);
                     throw;
                 }
             }

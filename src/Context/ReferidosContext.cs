@@ -67,7 +67,7 @@ namespace Api.Context
                 }
                 catch (Exception e)
                 {
-                    log.RegistraLog("ReferidosContext-ObtieneReferidos, Error: " + e.Message, 3);
+                    log.RegistraLog("ReferidosContext-ObtieneReferidos, Error: " + e.Message, (int)enumLog.Error);
                     throw;
                 }
                 return referidos;
@@ -102,7 +102,7 @@ namespace Api.Context
                 }
                 catch (Exception e)
                 {
-                    log.RegistraLog("ReferidosContext-InsertaReferidos, Error: " + e.Message, 3);
+                    log.RegistraLog("ReferidosContext-InsertaReferidos, Error: " + e.Message, (int)enumLog.Error);
                     throw;
                 }
             }

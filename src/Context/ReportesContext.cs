@@ -113,9 +113,9 @@ namespace Api.Context
                 catch (Exception ex)
                 {
                     // Any failure (connection, procedure call, or a row that fails to parse) ends
-                    // up here. It is logged at level 3 and thrown on, so the caller reports an
+                    // up here. It is logged as an Error and thrown on, so the caller reports an
                     // error rather than a short list.
-                    log.RegistraLog("ReportesContext-ReporteCapturaDratarel, Error: " + ex.Message, 3);
+                    log.RegistraLog("ReportesContext-ReporteCapturaDratarel, Error: " + ex.Message, (int)enumLog.Error);
                     throw;
                 }
                 // If nothing was read, this is an empty list and never null.
@@ -192,7 +192,7 @@ namespace Api.Context
                 catch (Exception ex)
                 {
                     // Like the other methods, this logs the message and throws it on.
-                    log.RegistraLog("ReportesContext-ReporteDiario, Error: " + ex.Message, 3);
+                    log.RegistraLog("ReportesContext-ReporteDiario, Error: " + ex.Message, (int)enumLog.Error);
                     throw;
                 }
                 return Listado;
@@ -262,7 +262,7 @@ namespace Api.Context
                 }
                 catch (Exception ex)
                 {
-                    log.RegistraLog("ReportesContext-ReporteCaptura, Error: " + ex.Message, 3);
+                    log.RegistraLog("ReportesContext-ReporteCaptura, Error: " + ex.Message, (int)enumLog.Error);
                     throw;
                 }
                 return Listado;
@@ -308,7 +308,7 @@ namespace Api.Context
                 }
                 catch (Exception ex)
                 {
-                    log.RegistraLog("ReportesContext-ReporteVentas, Error: " + ex.Message, 3);
+                    log.RegistraLog("ReportesContext-ReporteVentas, Error: " + ex.Message, (int)enumLog.Error);
                     throw;
                 }
                 return Listado;
@@ -354,7 +354,7 @@ namespace Api.Context
                 }
                 catch (Exception ex)
                 {
-                    log.RegistraLog("ReportesContext-ObtieneVentas, Error: " + ex.Message, 3);
+                    log.RegistraLog("ReportesContext-ObtieneVentas, Error: " + ex.Message, (int)enumLog.Error);
                     throw;
                 }
                 return Datos;
@@ -394,7 +394,7 @@ namespace Api.Context
                 }
                 catch (Exception ex)
                 {
-                    log.RegistraLog("ReportesContext-ObtieneIngreso, Error: " + ex.Message, 3);
+                    log.RegistraLog("ReportesContext-ObtieneIngreso, Error: " + ex.Message, (int)enumLog.Error);
                     throw;
                 }
                 return Datos;

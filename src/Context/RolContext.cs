@@ -58,7 +58,7 @@ namespace Api.Context
                 }
                 catch (Exception ex)
                 {
-                    log.RegistraLog("RolContext-ObtieneVistasPorRol, Error: " + ex.Message, 3);
+                    log.RegistraLog("RolContext-ObtieneVistasPorRol, Error: " + ex.Message, (int)enumLog.Error);
                     throw;
                 }
 
@@ -104,7 +104,7 @@ namespace Api.Context
                 }
                 catch (Exception ex)
                 {
-                    log.RegistraLog("RolContext-ObtieneRoles, Error: " + ex.Message, 3);
+                    log.RegistraLog("RolContext-ObtieneRoles, Error: " + ex.Message, (int)enumLog.Error);
                     throw;
                 }
 
@@ -138,7 +138,7 @@ namespace Api.Context
                 }
                 catch (Exception ex)
                 {
-                    log.RegistraLog("RolContext-InsertaRol, Error: " + ex.Message, 3);
+                    log.RegistraLog("RolContext-InsertaRol, Error: " + ex.Message, (int)enumLog.Error);
                     throw;
 
                 }
@@ -166,7 +166,7 @@ namespace Api.Context
                 }
                 catch (Exception ex)
                 {
-                    log.RegistraLog("RolContext-InsertaRolVista, Error: " + ex.Message, 3);
+                    log.RegistraLog("RolContext-InsertaRolVista, Error: " + ex.Message, (int)enumLog.Error);
                     throw;
 
                 }
@@ -193,7 +193,7 @@ namespace Api.Context
                 }
                 catch (Exception ex)
                 {
-                    log.RegistraLog("RolContext-EliminaRolVista, Error: " + ex.Message, 3);
+                    log.RegistraLog("RolContext-EliminaRolVista, Error: " + ex.Message, (int)enumLog.Error);
                     throw;
 
                 }
@@ -222,7 +222,7 @@ namespace Api.Context
                 }
                 catch (Exception ex)
                 {
-                    log.RegistraLog("RolContext-ActualizaRol, Error: " + ex.Message, 3);
+                    log.RegistraLog("RolContext-ActualizaRol, Error: " + ex.Message, (int)enumLog.Error);
                     throw;
 
                 }

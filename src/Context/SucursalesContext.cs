@@ -53,7 +53,7 @@ namespace Api.Context
                 }
                 catch (Exception ex)
                 {
-                    log.RegistraLog("SucursalesContext-ObtieneSucursales, Error: " + ex.Message, 3);
+                    log.RegistraLog("SucursalesContext-ObtieneSucursales, Error: " + ex.Message, (int)enumLog.Error);
                     throw;
                 }
 
@@ -83,7 +83,7 @@ namespace Api.Context
                 }
                 catch (Exception ex)
                 {
-                    log.RegistraLog("SucursalesContext-InsertaSucursal, Error: " + ex.Message, 3);
+                    log.RegistraLog("SucursalesContext-InsertaSucursal, Error: " + ex.Message, (int)enumLog.Error);
                     throw;
 
                 }
@@ -110,7 +110,7 @@ namespace Api.Context
                 }
                 catch (Exception ex)
                 {
-                    log.RegistraLog("SucursalesContext-ActualizaSucursal, Error: " + ex.Message, 3);
+                    log.RegistraLog("SucursalesContext-ActualizaSucursal, Error: " + ex.Message, (int)enumLog.Error);
                     throw;
 
                 }

@@ -63,7 +63,7 @@ namespace Api.Context
             }
             catch (Exception ex)
             {
-                log.RegistraLog("UsuarioContext-Login, Error: " + ex.Message, 3);
+                log.RegistraLog("UsuarioContext-Login, Error: " + ex.Message, (int)enumLog.Error);
                 throw;
             }
         }
@@ -108,7 +108,7 @@ namespace Api.Context
                 }
                 catch (Exception ex)
                 {
-                    log.RegistraLog("UsuarioContext-ObtieneUsuarios, Error: " + ex.Message, 3);
+                    log.RegistraLog("UsuarioContext-ObtieneUsuarios, Error: " + ex.Message, (int)enumLog.Error);
                     throw;
 
                 }
@@ -154,7 +154,7 @@ namespace Api.Context
                 }
                 catch (Exception ex)
                 {
-                    log.RegistraLog("UsuarioContext-InsertaUsuario, Error: " + ex.Message, 3);
+                    log.RegistraLog("UsuarioContext-InsertaUsuario, Error: " + ex.Message, (int)enumLog.Error);
                     throw;
 
                 }
@@ -203,7 +203,7 @@ namespace Api.Context
                 }
                 catch (Exception ex)
                 {
-                    log.RegistraLog("UsuarioContext-ActualizaUsuario, Error: " + ex.Message, 3);
+                    log.RegistraLog("UsuarioContext-ActualizaUsuario, Error: " + ex.Message, (int)enumLog.Error);
                     throw;
 
                 }
@@ -231,7 +231,7 @@ namespace Api.Context
             }
             catch (Exception ex)
             {
-                log.RegistraLog("UsuarioContext-Desbloquea, Error: " + ex.Message, 3);
+                log.RegistraLog("UsuarioContext-Desbloquea, Error: " + ex.Message, (int)enumLog.Error);
                 throw;
             }
         }
@@ -260,7 +260,7 @@ namespace Api.Context
                 }
                 catch (Exception ex)
                 {
-                    log.RegistraLog("UsuarioContext-UsuarioActivo, Error: " + ex.Message, 3);
+                    log.RegistraLog("UsuarioContext-UsuarioActivo, Error: " + ex.Message, (int)enumLog.Error);
                     throw;
 
                 }

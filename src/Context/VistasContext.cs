@@ -55,7 +55,7 @@ namespace Api.Context
                 }
                 catch (Exception ex)
                 {
-                    log.RegistraLog("VistasContext-ObtieneVistas, Error: " + ex.Message, 3);
+                    log.RegistraLog("VistasContext-ObtieneVistas, Error: " + ex.Message, (int)enumLog.Error);
                     throw;
 
                 }

@@ -38,7 +38,7 @@ namespace Api.Controllers
             }
             catch (Exception excepcion)
             {
-                log.RegistraLog($"MensajesController-EnviaMensaje, Error: {excepcion.Message}", 3);
+                log.RegistraLog($"MensajesController-EnviaMensaje, Error: {excepcion.Message}", (int)enumLog.Error);
 
                 respuestaActionResult = new ContentResult
                 {
@@ -77,7 +77,7 @@ namespace Api.Controllers
             }
             catch (Exception excepcion)
             {
-                log.RegistraLog($"MensajesController-RespuestaMensaje, Error: {excepcion.Message}", 3);
+                log.RegistraLog($"MensajesController-RespuestaMensaje, Error: {excepcion.Message}", (int)enumLog.Error);
 
                 respuestaActionResult = new ContentResult
                 {
@@ -116,7 +116,7 @@ namespace Api.Controllers
             }
             catch (Exception excepcion)
             {
-                log.RegistraLog($"MensajesController-GeneraToken, Error: {excepcion.Message}", 3);
+                log.RegistraLog($"MensajesController-GeneraToken, Error: {excepcion.Message}", (int)enumLog.Error);
 
                 respuestaActionResult = new ContentResult
                 {
@@ -155,7 +155,7 @@ namespace Api.Controllers
             }
             catch (Exception excepcion)
             {
-                log.RegistraLog($"MensajesController-ValidaToken, Error: {excepcion.Message}", 3);
+                log.RegistraLog($"MensajesController-ValidaToken, Error: {excepcion.Message}", (int)enumLog.Error);
 
                 respuestaActionResult = new ContentResult
                 {

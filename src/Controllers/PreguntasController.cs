@@ -39,7 +39,7 @@ namespace Api.Controllers
             }
             catch (Exception excepcion)
             {
-                log.RegistraLog($"PreguntasController-ObtienePreguntas, Error: {excepcion.Message}", 3);
+                log.RegistraLog($"PreguntasController-ObtienePreguntas, Error: {excepcion.Message}", (int)enumLog.Error);
 
                 respuestaActionResult = new ContentResult
                 {

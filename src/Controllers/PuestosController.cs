@@ -39,7 +39,7 @@ namespace Api.Controllers
             }
             catch (Exception excepcion)
             {
-                log.RegistraLog($"PuestosController-ObtienePuestos, Error: {excepcion.Message}", 3);
+                log.RegistraLog($"PuestosController-ObtienePuestos, Error: {excepcion.Message}", (int)enumLog.Error);
 
                 respuestaActionResult = new ContentResult
                 {
@@ -78,7 +78,7 @@ namespace Api.Controllers
             }
             catch (Exception excepcion)
             {
-                log.RegistraLog($"PuestosController-InsertaPuesto, Error: {excepcion.Message}", 3);
+                log.RegistraLog($"PuestosController-InsertaPuesto, Error: {excepcion.Message}", (int)enumLog.Error);
 
                 respuestaActionResult = new ContentResult
                 {
@@ -117,7 +117,7 @@ namespace Api.Controllers
             }
             catch (Exception excepcion)
             {
-                log.RegistraLog($"PuestosController-ActualizaPuesto, Error: {excepcion.Message}", 3);
+                log.RegistraLog($"PuestosController-ActualizaPuesto, Error: {excepcion.Message}", (int)enumLog.Error);
 
                 respuestaActionResult = new ContentResult
                 {

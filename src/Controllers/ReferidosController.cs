@@ -39,7 +39,7 @@ namespace Api.Controllers
             }
             catch (Exception excepcion)
             {
-                log.RegistraLog($"ReferidosController-ObtieneReferidos, Error: {excepcion.Message}", 3);
+                log.RegistraLog($"ReferidosController-ObtieneReferidos, Error: {excepcion.Message}", (int)enumLog.Error);
 
                 respuestaActionResult = new ContentResult
                 {
@@ -78,7 +78,7 @@ namespace Api.Controllers
             }
             catch (Exception excepcion)
             {
-                log.RegistraLog($"ReferidosController-InsertaReferidos, Error: {excepcion.Message}", 3);
+                log.RegistraLog($"ReferidosController-InsertaReferidos, Error: {excepcion.Message}", (int)enumLog.Error);
 
                 respuestaActionResult = new ContentResult
                 {

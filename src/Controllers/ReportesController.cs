@@ -50,9 +50,9 @@ namespace Api.Controllers
             }
             catch (System.Exception ex)
             {
-                // The log entry is written with severity argument 3, the value every handler in
+                // The log entry is written with severity enumLog.Error, the value every handler in
                 // these controllers passes for caught errors.
-                log.RegistraLog("ReportesController-ReporteCapturaDratarel, Error: " + ex.Message, 3);
+                log.RegistraLog("ReportesController-ReporteCapturaDratarel, Error: " + ex.Message, (int)enumLog.Error);
                 // The exception message is returned to the caller as Msg in addition to being
                 // logged. Clients detect failure by Error being true and by the 500 status.
                 resultado = new ContentResult()
@@ -97,7 +97,7 @@ namespace Api.Controllers
             }
             catch (System.Exception ex)
             {
-                log.RegistraLog("ReportesController-ReporteDiario, Error: " + ex.Message, 3);
+                log.RegistraLog("ReportesController-ReporteDiario, Error: " + ex.Message, (int)enumLog.Error);
                 resultado = new ContentResult()
                 {
                     Content = JsonConvert.SerializeObject(new
@@ -140,7 +140,7 @@ namespace Api.Controllers
             }
             catch (System.Exception ex)
             {
-                log.RegistraLog("ReportesController-ReporteVentas, Error: " + ex.Message, 3);
+                log.RegistraLog("ReportesController-ReporteVentas, Error: " + ex.Message, (int)enumLog.Error);
                 resultado = new ContentResult()
                 {
                     Content = JsonConvert.SerializeObject(new
@@ -182,7 +182,7 @@ namespace Api.Controllers
             }
             catch (System.Exception ex)
             {
-                log.RegistraLog("ReportesController-ReporteCaptura, Error: " + ex.Message, 3);
+                log.RegistraLog("ReportesController-ReporteCaptura, Error: " + ex.Message, (int)enumLog.Error);
                 resultado = new ContentResult()
                 {
                     Content = JsonConvert.SerializeObject(new
@@ -224,7 +224,7 @@ namespace Api.Controllers
             }
             catch (System.Exception ex)
             {
-                log.RegistraLog("ReportesController-ObtieneVentas, Error: " + ex.Message, 3);
+                log.RegistraLog("ReportesController-ObtieneVentas, Error: " + ex.Message, (int)enumLog.Error);
                 resultado = new ContentResult()
                 {
                     Content = JsonConvert.SerializeObject(new
@@ -268,7 +268,7 @@ namespace Api.Controllers
             {
                 // The log tag here reads PromedioAprobacion instead of this action's name. Log
                 // searches for this endpoint's errors must use that tag.
-                log.RegistraLog("ReportesController-PromedioAprobacion, Error: " + ex.Message, 3);
+                log.RegistraLog("ReportesController-PromedioAprobacion, Error: " + ex.Message, (int)enumLog.Error);
                 resultado = new ContentResult()
                 {
                     Content = JsonConvert.SerializeObject(new

@@ -50,7 +50,7 @@ namespace Api.Controllers
             }
             catch (Exception ex)
             {
-                log.RegistraLog("RolesController-ObtieneRoles, Error: " + ex.Message, 3);
+                log.RegistraLog("RolesController-ObtieneRoles, Error: " + ex.Message, (int)enumLog.Error);
                 resultado = new ContentResult()
                 {
                     Content = JsonConvert.SerializeObject(new
@@ -93,9 +93,9 @@ namespace Api.Controllers
             }
             catch (Exception ex)
             {
-                // The message goes both to the log, with severity 3, and back to the client in
+                // The message goes both to the log, with severity Error, and back to the client in
                 // Msg.
-                log.RegistraLog("RolesController-InsertaRol, Error: " + ex.Message, 3);
+                log.RegistraLog("RolesController-InsertaRol, Error: " + ex.Message, (int)enumLog.Error);
                 resultado = new ContentResult()
                 {
                     Content = JsonConvert.SerializeObject(new
@@ -138,7 +138,7 @@ namespace Api.Controllers
             }
             catch (Exception ex)
             {
-                log.RegistraLog("RolesController-InsertaRolVista, Error: " + ex.Message, 3);
+                log.RegistraLog("RolesController-InsertaRolVista, Error: " + ex.Message, (int)enumLog.Error);
                 resultado = new ContentResult()
                 {
                     Content = JsonConvert.SerializeObject(new
@@ -181,7 +181,7 @@ namespace Api.Controllers
             }
             catch (Exception ex)
             {
-                log.RegistraLog("RolesController-EliminaRolVista, Error: " + ex.Message, 3);
+                log.RegistraLog("RolesController-EliminaRolVista, Error: " + ex.Message, (int)enumLog.Error);
                 resultado = new ContentResult()
                 {
                     Content = JsonConvert.SerializeObject(new
@@ -224,7 +224,7 @@ namespace Api.Controllers
             }
             catch (Exception ex)
             {
-                log.RegistraLog("RolesController-ActualizaRol, Error: " + ex.Message, 3);
+                log.RegistraLog("RolesController-ActualizaRol, Error: " + ex.Message, (int)enumLog.Error);
                 resultado = new ContentResult()
                 {
                     Content = JsonConvert.SerializeObject(new

@@ -50,9 +50,9 @@ namespace Api.Controllers
             }
             catch (Exception ex)
             {
-                // Logged with the same severity 3 as the other handlers. The exception text is
+                // Logged as an Error like the other handlers. The exception text is
                 // also returned to the caller.
-                log.RegistraLog("SucursalesController-ObtieneSucursales, Error: " + ex.Message,3);
+                log.RegistraLog("SucursalesController-ObtieneSucursales, Error: " + ex.Message, (int)enumLog.Error);
                 resultado = new ContentResult()
                 {
                     Content = JsonConvert.SerializeObject(new
@@ -95,7 +95,7 @@ namespace Api.Controllers
             }
             catch (Exception ex)
             {
-                log.RegistraLog("SucursalesController-InsertaSucursal, Error: " + ex.Message, 3);
+                log.RegistraLog("SucursalesController-InsertaSucursal, Error: " + ex.Message, (int)enumLog.Error);
                 resultado = new ContentResult()
                 {
                     Content = JsonConvert.SerializeObject(new
@@ -137,7 +137,7 @@ namespace Api.Controllers
             }
             catch (Exception ex)
             {
-                log.RegistraLog("SucursalesController-ActualizaSucursal, Error: " + ex.Message, 3);
+                log.RegistraLog("SucursalesController-ActualizaSucursal, Error: " + ex.Message, (int)enumLog.Error);
                 resultado = new ContentResult()
                 {
                     Content = JsonConvert.SerializeObject(new

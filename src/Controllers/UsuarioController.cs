@@ -28,7 +28,7 @@ namespace Api.Controllers {
                     StatusCode = 200
                 };
             }catch(Exception ex){
-                log.RegistraLog("UsuarioController-Login, Error: " + ex.Message, 3);
+                log.RegistraLog("UsuarioController-Login, Error: " + ex.Message, (int)Models.Log.enumLog.Error);
                 res = new ContentResult()
                 {
                     Content = JsonConvert.SerializeObject(new { Error = true, Message = ex.Message }),
@@ -56,7 +56,7 @@ namespace Api.Controllers {
                     StatusCode = 200
                 };
             }catch(Exception ex){
-                log.RegistraLog("UsuarioController-ObtieneUsuarios, Error: " + ex.Message, 3);
+                log.RegistraLog("UsuarioController-ObtieneUsuarios, Error: " + ex.Message, (int)Models.Log.enumLog.Error);
                 res = new ContentResult()
                 {
                     Content = JsonConvert.SerializeObject(new { Error = true, Message = ex.Message }),
@@ -84,7 +84,7 @@ namespace Api.Controllers {
                     StatusCode = 200
                 };
             }catch(Exception ex){
-                log.RegistraLog("UsuarioController-InsertaUsuario, Error: " + ex.Message, 3);
+                log.RegistraLog("UsuarioController-InsertaUsuario, Error: " + ex.Message, (int)Models.Log.enumLog.Error);
                 res = new ContentResult()
                 {
                     Content = JsonConvert.SerializeObject(new { Error = true, Message = ex.Message }),
@@ -112,7 +112,7 @@ namespace Api.Controllers {
                     StatusCode = 200
                 };
             }catch(Exception ex){
-                log.RegistraLog("UsuarioController-ActualizaUsuario, Error: " + ex.Message, 3);
+                log.RegistraLog("UsuarioController-ActualizaUsuario, Error: " + ex.Message, (int)Models.Log.enumLog.Error);
                 res = new ContentResult()
                 {
                     Content = JsonConvert.SerializeObject(new { Error = true, Message = ex.Message }),
@@ -140,7 +140,7 @@ namespace Api.Controllers {
                     StatusCode = 200
                 };
             }catch(Exception ex){
-                log.RegistraLog("UsuarioController-Desbloquea, Error: " + ex.Message, 3);
+                log.RegistraLog("UsuarioController-Desbloquea, Error: " + ex.Message, (int)Models.Log.enumLog.Error);
                 res = new ContentResult()
                 {
                     Content = JsonConvert.SerializeObject(new { Error = true, Message = ex.Message }),
@@ -168,7 +168,7 @@ namespace Api.Controllers {
                     StatusCode = 200
                 };
             }catch(Exception ex){
-                log.RegistraLog("UsuarioController-UsuarioActivo, Error: " + ex.Message, 3);
+                log.RegistraLog("UsuarioController-UsuarioActivo, Error: " + ex.Message, (int)Models.Log.enumLog.Error);
                 res = new ContentResult()
                 {
                     Content = JsonConvert.SerializeObject(new { Error = true, Message = ex.Message }),
@@ -196,7 +196,7 @@ namespace Api.Controllers {
                     StatusCode = 200
                 };
             }catch(Exception ex){
-                log.RegistraLog("UsuarioController-Des, Error: " + ex.Message, 3);
+                log.RegistraLog("UsuarioController-Des, Error: " + ex.Message, (int)Models.Log.enumLog.Error);
                 res = new ContentResult()
                 {
                     Content = JsonConvert.SerializeObject(new { Error = true, Message = ex.Message }),

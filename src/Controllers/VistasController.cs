@@ -29,7 +29,7 @@ namespace Api.Controllers {
                     StatusCode = 200
                 };
             }catch(Exception ex){
-                log.RegistraLog("VistasController-ObtieneVistas, Error: " + ex.Message, 3);
+                log.RegistraLog("VistasController-ObtieneVistas, Error: " + ex.Message, (int)Models.Log.enumLog.Error);
                 res = new ContentResult()
                 {
                     Content = JsonConvert.SerializeObject(new { Error = true, Message = ex.Message }),
@@ -57,7 +57,7 @@ namespace Api.Controllers {
                     StatusCode = 200
                 };
             }catch(Exception ex){
-                log.RegistraLog("VistasController-ObtieneVistasPorRol, Error: " + ex.Message, 3);
+                log.RegistraLog("VistasController-ObtieneVistasPorRol, Error: " + ex.Message, (int)Models.Log.enumLog.Error);
                 res = new ContentResult()
                 {
                     Content = JsonConvert.SerializeObject(new { Error = true, Message = ex.Message }),
